@@ -53,6 +53,14 @@ namespace FrogDMG
     }
 
 
+    /*
+     * The comparer of every name-keyed Hashtable of fights and fighters: names are equal whatever
+     * their case.
+     * */
+    class MyMobsNameComparer : MyDisplayableEncounterEqualityComparer
+    {
+    }
+
     class DisplayableParticipantDPS
     {
         public int m_DMG;

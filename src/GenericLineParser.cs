@@ -494,7 +494,6 @@ namespace FrogDMG
             DateTime dtFarthestPast = DateTime.MaxValue;
             DateTime dtFarthestFuture = DateTime.MinValue;
             GenericEncounter geEnc = null;
-            GenericFighter gfFighter = null;
 
             sEncounterNames = null;
             nTotalHps = 0;
@@ -535,33 +534,7 @@ namespace FrogDMG
                     }
 
                     //from all encounter's ataquers make a list of all group participants
-                    foreach (DictionaryEntry de1 in geEnc.Ataquers)
-                    {
-                        DisplayableParticipantDPS dpsMyParti = null;
-
-                        gfFighter = (GenericFighter)de1.Value;
-
-                        //if the fighter was not an in the list group, add it to the new
-                        if (htEncountersParticipants.Contains(gfFighter.Name))
-                        {
-                            dpsMyParti = (DisplayableParticipantDPS)htEncountersParticipants[gfFighter.Name];
-                        }
-                        else
-                        {
-                            dpsMyParti = new DisplayableParticipantDPS();
-                            htEncountersParticipants.Add(gfFighter.Name, dpsMyParti);
-                        }
-
-                        //cumulate the data of the poor fighter
-                        //note that this shoult be a per time damage, not a static one
-                        //but overall is the best option, since nowadays there are a lot of ADD
-                        dpsMyParti.m_DMG += (int)gfFighter.DamageGiven;
-
-                        dpsMyParti.AddTime(gfFighter.FirstHitTime, gfFighter.LastHitTime);
-
-                        //and the total damage counter
-                        nTotalHps += (UInt32)gfFighter.DamageGiven;
-                    }
+                    nTotalHps += AddEncounterParticipants(geEnc, htEncountersParticipants);
                 }
 
                 // The span runs from the earliest first hit to the latest last hit across all
@@ -576,6 +549,46 @@ namespace FrogDMG
             {
                 m_mtxActualFights.ReleaseMutex();
             }
+        }
+        /// <summary>
+        /// Adds each participant of geEnc to htEncountersParticipants (a DisplayableParticipantDPS
+        /// by name: its damage and the span of its hits) and returns the damage they gave. The
+        /// main window fills a closed encounter's participants with it too.
+        /// </summary>
+        public static UInt32 AddEncounterParticipants(GenericEncounter geEnc, Hashtable htEncountersParticipants)
+        {
+            GenericFighter gfFighter = null;
+            UInt32 nTotalHps = 0;
+
+            foreach (DictionaryEntry de1 in geEnc.Ataquers)
+            {
+                DisplayableParticipantDPS dpsMyParti = null;
+
+                gfFighter = (GenericFighter)de1.Value;
+
+                //if the fighter was not an in the list group, add it to the new
+                if (htEncountersParticipants.Contains(gfFighter.Name))
+                {
+                    dpsMyParti = (DisplayableParticipantDPS)htEncountersParticipants[gfFighter.Name];
+                }
+                else
+                {
+                    dpsMyParti = new DisplayableParticipantDPS();
+                    htEncountersParticipants.Add(gfFighter.Name, dpsMyParti);
+                }
+
+                //cumulate the data of the poor fighter
+                //note that this shoult be a per time damage, not a static one
+                //but overall is the best option, since nowadays there are a lot of ADD
+                dpsMyParti.m_DMG += (int)gfFighter.DamageGiven;
+
+                dpsMyParti.AddTime(gfFighter.FirstHitTime, gfFighter.LastHitTime);
+
+                //and the total damage counter
+                nTotalHps += (UInt32)gfFighter.DamageGiven;
+            }
+
+            return nTotalHps;
         }
         public virtual bool IsMyName(string sName)
         {
