@@ -50,6 +50,7 @@ namespace FrogDMG.Tests
 			Assert.True(lpParser.StartParse());
 			bool bClosed = mreClosed.WaitOne(TimeSpan.FromSeconds(30));
 			lpParser.StopParse();
+			System.IO.File.Delete(sLog);
 
 			Assert.True(bClosed);
 			Assert.Equal(new[] { "Bobab of Bob", "begin", "Frog/65/Wizard/Green Frogs/gfaydark", "Zed/0//Green Frogs/", "end" }, lsEvents);
@@ -157,8 +158,7 @@ namespace FrogDMG.Tests
 		{
 			foreach (string sEntry in arrEntries)
 			{
-				string[] arrParts = sEntry.Split(new char[] { '|' }, 2);
-				eqParser.ParseLine(TestLog.Stamp(T0.AddSeconds(Int32.Parse(arrParts[0]))) + arrParts[1] + "\r\n");
+				eqParser.ParseLine(TestLog.Line(T0, sEntry));
 			}
 		}
 

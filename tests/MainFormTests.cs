@@ -39,6 +39,7 @@ namespace FrogDMG.Tests
 			string[] arrParticipants = lvParticipants.Items.Cast<ListViewItem>().Select(lvi => String.Join("/", lvi.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(lvsi => lvsi.Text))).ToArray();
 			string[] arrPlayers = lvPlayers.Items.Cast<ListViewItem>().Select(lvi => lvi.Text + "/" + lvi.SubItems[2].Text).ToArray();
 			mfMain.Close();
+			System.IO.File.Delete(sLog);
 			if (!bHadConfig)
 			{
 				System.IO.File.Delete(sConfig);

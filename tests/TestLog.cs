@@ -14,27 +14,29 @@ namespace FrogDMG.Tests
 	/// </summary>
 	static class TestLog
 	{
-		public static string Stamp(DateTime dt)
+		/// <summary>
+		/// A "seconds|text" entry as the game writes it: stamped that many seconds after dtStart.
+		/// </summary>
+		public static string Line(DateTime dtStart, string sEntry)
 		{
-			return "[" + dt.ToString("ddd MMM d HH:mm:ss yyyy", CultureInfo.InvariantCulture) + "] ";
+			string[] arrParts = sEntry.Split(new char[] { '|' }, 2);
+			DateTime dtStamp = dtStart.AddSeconds(Int32.Parse(arrParts[0]));
+			return "[" + dtStamp.ToString("ddd MMM d HH:mm:ss yyyy", CultureInfo.InvariantCulture) + "] " + arrParts[1] + "\r\n";
 		}
 
 		/// <summary>
-		/// Writes eqlog_Frog_*.txt in the temporary folder, one "seconds|text" entry a line stamped
-		/// that many seconds after dtStart, then a line longer than the buffer that the log reader
-		/// leaves unread; returns its path.
+		/// Writes eqlog_Frog_*.txt in the temporary folder, one Line a "seconds|text" entry, then a
+		/// line longer than the buffer that the log reader leaves unread; returns its path.
 		/// </summary>
 		public static string Write(DateTime dtStart, params string[] arrEntries)
 		{
 			StringBuilder sbLog = new StringBuilder();
-			int iSeconds = 0;
 			foreach (string sEntry in arrEntries)
 			{
-				string[] arrParts = sEntry.Split(new char[] { '|' }, 2);
-				iSeconds = Int32.Parse(arrParts[0]);
-				sbLog.Append(Stamp(dtStart.AddSeconds(iSeconds)) + arrParts[1] + "\r\n");
+				sbLog.Append(Line(dtStart, sEntry));
 			}
-			sbLog.Append(Stamp(dtStart.AddSeconds(iSeconds)) + "You say, '" + new string('z', 150) + "'\r\n");
+			string sLastSeconds = arrEntries[arrEntries.Length - 1].Split('|')[0];
+			sbLog.Append(Line(dtStart, sLastSeconds + "|You say, '" + new string('z', 150) + "'"));
 
 			string sPath = Path.Combine(Path.GetTempPath(), "eqlog_Frog_" + Guid.NewGuid().ToString("N") + ".txt");
 			File.WriteAllText(sPath, sbLog.ToString());
