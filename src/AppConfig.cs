@@ -182,11 +182,16 @@ namespace FrogDMG
 				StreamReader reader = System.IO.File.OpenText(sFileName);
 
 				// Let it rip! This will create a new AppConfig instance from the XML content
-				AppConfig newAppConfigInstance =
-					(AppConfig)(ser.Deserialize(reader));
-
-				// Close the StreamReader
-				reader.Close();
+				AppConfig newAppConfigInstance;
+				try
+				{
+					newAppConfigInstance = (AppConfig)(ser.Deserialize(reader));
+				}
+				finally
+				{
+					// Close the StreamReader, even when the file is not a valid AppConfig
+					reader.Close();
+				}
 
 				// Return the new AppConfig object
 				return (newAppConfigInstance);

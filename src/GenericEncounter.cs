@@ -154,12 +154,9 @@ namespace FrogDMG
 				m_dtFirstHit = gfDmgGiver.FirstHitTime;
 			}
 			// Encounter last hit time
-			else
+			if (gfDmgGiver.LastHitTime > m_dtLastHit)
 			{
-				if (gfDmgGiver.LastHitTime > m_dtLastHit)
-				{
-					m_dtLastHit = gfDmgGiver.LastHitTime;
-				}
+				m_dtLastHit = gfDmgGiver.LastHitTime;
 			}
 
 			// gfDmgGiver.DamageGiven is the fighter's whole running total, so each call adds that

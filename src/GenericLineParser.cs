@@ -538,10 +538,8 @@ namespace FrogDMG
                 }
 
                 // The span runs from the earliest first hit to the latest last hit across all
-                // fights, for example 10:00:00 to 10:02:30 gives 150. With no fights, MinValue
-                // minus MaxValue is negative, and the cast gives an undefined value outside a
-                // checked context.
-                nTotalFightTime = (UInt32)(dtFarthestFuture - dtFarthestPast).TotalSeconds;
+                // fights, for example 10:00:00 to 10:02:30 gives 150; with no fights it is 0.
+                nTotalFightTime = (sEncounterNames == null) ? 0 : (UInt32)(dtFarthestFuture - dtFarthestPast).TotalSeconds;
             }
             catch (Exception)
             { }

@@ -386,8 +386,8 @@ namespace FrogDMG
 				return false;
 			}
 
-			// if the thread is already running, return
-			if (m_thLogReader.ThreadState == System.Threading.ThreadState.Running)
+			// if the thread is already running, or sleeping between polls, return
+			if (m_thLogReader.IsAlive)
 			{
 				return true;
 			}

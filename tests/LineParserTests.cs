@@ -49,6 +49,9 @@ namespace FrogDMG.Tests
 
 			Assert.True(lpParser.StartParse());
 			bool bClosed = mreClosed.WaitOne(TimeSpan.FromSeconds(30));
+			// The reader now sleeps between polls: starting again keeps it reading.
+			Thread.Sleep(1000);
+			Assert.True(lpParser.StartParse());
 			lpParser.StopParse();
 			System.IO.File.Delete(sLog);
 
@@ -240,6 +243,27 @@ namespace FrogDMG.Tests
 			GenericEncounter geClosed = Assert.Single(m_lgeClosed);
 			Assert.Equal(140UL, geClosed.TotalDamageReceived);
 			Assert.Equal("a gnoll: 0 s, 30; Bob 30", Current(eqParser));
+		}
+
+		[Fact]
+		public void EncounterSpansItsFightersHits()
+		{
+			EQEncounter eqEnc = new EQEncounter();
+			eqEnc.Name = "a gnoll";
+			eqEnc.AddHitInfo(Fighter("Bob", 0, 10), "a gnoll");
+			Assert.Equal(new[] { T0, T0.AddSeconds(10) }, new[] { eqEnc.FirstHit, eqEnc.LastHit });
+
+			eqEnc.AddHitInfo(Fighter("Ann", -5, 20), "a gnoll");
+			Assert.Equal(new[] { T0.AddSeconds(-5), T0.AddSeconds(20) }, new[] { eqEnc.FirstHit, eqEnc.LastHit });
+		}
+
+		private static EQFighter Fighter(string sName, int iFirstHit, int iLastHit)
+		{
+			EQFighter eqFighter = new EQFighter();
+			eqFighter.Name = sName;
+			eqFighter.FirstHitTime = T0.AddSeconds(iFirstHit);
+			eqFighter.LastHitTime = T0.AddSeconds(iLastHit);
+			return eqFighter;
 		}
 
 		[Fact]
