@@ -155,14 +155,13 @@ namespace FrogDMG
 		}
 
 		/// <summary>
-		/// A new EQEncounter named sMobName, active as of the last parsed date, holding gfDmgGiver's
-		/// hit on sMobName where gfDmgGiver is given.
+		/// A new EQEncounter named sMobName, holding gfDmgGiver's hit on sMobName (and so its first
+		/// and last hit) where gfDmgGiver is given.
 		/// </summary>
 		public override GenericEncounter CreateNewEncounter(GenericFighter gfDmgGiver, string sMobName)
 		{
 			EQEncounter eqEncounter = new EQEncounter();
 			eqEncounter.Name = sMobName;
-			eqEncounter.LastHit = m_dtLastParsedDate;
 			if (gfDmgGiver != null)
 			{
 				eqEncounter.AddHitInfo(gfDmgGiver, sMobName);
