@@ -7,7 +7,7 @@ using System.Collections;
 namespace FrogDMG
 {
     /*
-     * Used to sort via Hastable.Value
+     * Used to sort via Hashtable.Value
      * */
     class MyDisplayableEncounterComparer : IComparer
     {
@@ -17,11 +17,10 @@ namespace FrogDMG
             DisplayableParticipantDPS v2 = null;
             try
             {
-                DictionaryEntry o1 = (DictionaryEntry)x;
-                v1 = (DisplayableParticipantDPS)o1.Value;
+                v1 = (DisplayableParticipantDPS)((DictionaryEntry)x).Value;
                 v2 = (DisplayableParticipantDPS)((DictionaryEntry)y).Value;
             }
-            catch (Exception e)//but this should never happen
+            catch (Exception)//but this should never happen
             {
             }
             // Descending order by damage: a positive result puts x after y. For example, x at 100
