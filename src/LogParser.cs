@@ -430,12 +430,11 @@ namespace FrogDMG
 		/// </summary>
 		public void GetCurrentEncounterParticipants(out string sEncounterNames, ref uint nTotalFightTime, ref uint nTotalHps, Hashtable htEncountersParticipants)
 		{
-			string sEncountersParticipants = null;
+			sEncounterNames = null;
 			if (m_glpMyLineParser != null)
 			{
-				m_glpMyLineParser.GetCurrentEncounterParticipants(out sEncountersParticipants, ref nTotalFightTime, ref nTotalHps, htEncountersParticipants);
+				m_glpMyLineParser.GetCurrentEncounterParticipants(out sEncounterNames, ref nTotalFightTime, ref nTotalHps, htEncountersParticipants);
 			}
-			sEncounterNames = sEncountersParticipants;
 		}
 	}
 }
