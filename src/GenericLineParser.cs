@@ -383,7 +383,7 @@ namespace FrogDMG
             TimeSpan tsDiff;
             // Keys are gathered first and removed afterwards, because removing from a Hashtable
             // while enumerating it throws.
-            List<string> topRemove = new List<string>();
+            List<string> toRemove = new List<string>();
 
             //on the existing fights as closing encounters move the string to closed list
             foreach (DictionaryEntry x in m_mapActualFights)
@@ -397,17 +397,17 @@ namespace FrogDMG
                     //copy to closed encounters
                     AddClosedEncounter(geFound);
                     //and remember to close
-                    topRemove.Add(geFound.Name);
+                    toRemove.Add(geFound.Name);
                 }
             }
 
             //and close them in the actualfight
-            foreach (string sToRemove in topRemove)
+            foreach (string sToRemove in toRemove)
             {
                 m_mapActualFights.Remove(sToRemove);
             }
 
-            topRemove.Clear();
+            toRemove.Clear();
 
             //the prefights are closed with a little less nervousity
             //they are not added to the closed list
@@ -420,17 +420,17 @@ namespace FrogDMG
                 {
                     //yes!
                     //remember to close
-                    topRemove.Add(geFound.Name);
+                    toRemove.Add(geFound.Name);
                 }
             }
 
             //and close them in the prefights
-            foreach (string sToRemove in topRemove)
+            foreach (string sToRemove in toRemove)
             {
                 m_mapPreFights.Remove(sToRemove);
             }
 
-            topRemove.Clear();
+            toRemove.Clear();
         }
         /// <summary>
         /// Builds an actual fight keyed by sDmgReceiver and takes over whatever prefight was
@@ -441,21 +441,21 @@ namespace FrogDMG
         {
             // It is created with no fighter, so it holds no hit until the prefight is merged in or
             // the caller adds one.
-            GenericEncounter actualEncoun = CreateNewEncounter(null, sDmgReceiver);
-            GenericEncounter tmpEncouner;
-            List<string> topRemove = new List<string>();
+            GenericEncounter actualEncounter = CreateNewEncounter(null, sDmgReceiver);
+            GenericEncounter tmpEncounter;
+            List<string> toRemove = new List<string>();
 
             if (m_mapPreFights.Contains(sDmgReceiver))
             {
-                tmpEncouner = (GenericEncounter)m_mapPreFights[sDmgReceiver];
-                actualEncoun.MergeEncounter(tmpEncouner);
+                tmpEncounter = (GenericEncounter)m_mapPreFights[sDmgReceiver];
+                actualEncounter.MergeEncounter(tmpEncounter);
                 m_mapPreFights.Remove(sDmgReceiver);
             }
 
             // Marks the fight as active now, so CleanOldFights does not close it straight away
             // because of an old prefight timestamp.
-            actualEncoun.LastHit = LastParsedDate;
-            m_mapActualFights.Add(sDmgReceiver, actualEncoun);
+            actualEncounter.LastHit = LastParsedDate;
+            m_mapActualFights.Add(sDmgReceiver, actualEncounter);
 
             // Other prefights where the new opponent was itself attacking are folded in: only that
             // opponent's damage is added, the start time moves back if theirs is earlier, and
@@ -463,26 +463,26 @@ namespace FrogDMG
             foreach (DictionaryEntry x in m_mapPreFights)
             {
                 //is the new opponent attacking in another prefight?
-                tmpEncouner = (GenericEncounter)x.Value;
-                if (tmpEncouner.Ataquers.Contains(sDmgReceiver))
+                tmpEncounter = (GenericEncounter)x.Value;
+                if (tmpEncounter.Ataquers.Contains(sDmgReceiver))
                 {
-                    actualEncoun.TotalDamageGiven += ((GenericFighter)tmpEncouner.Ataquers[sDmgReceiver]).DamageGiven;
-                    if (actualEncoun.FirstHit > tmpEncouner.FirstHit)
+                    actualEncounter.TotalDamageGiven += ((GenericFighter)tmpEncounter.Ataquers[sDmgReceiver]).DamageGiven;
+                    if (actualEncounter.FirstHit > tmpEncounter.FirstHit)
                     {
-                        actualEncoun.FirstHit = tmpEncouner.FirstHit;
+                        actualEncounter.FirstHit = tmpEncounter.FirstHit;
                     }
 
-                    topRemove.Add(tmpEncouner.Name);
+                    toRemove.Add(tmpEncounter.Name);
                 }
             }
 
             //and close them in the prefights
-            foreach (string sToRemove in topRemove)
+            foreach (string sToRemove in toRemove)
             {
                 m_mapPreFights.Remove(sToRemove);
             }
 
-            return actualEncoun;
+            return actualEncounter;
         }
         /// <summary>
         /// Sums all current actual fights for display. sEncounterNames comes back null when nothing
