@@ -179,7 +179,7 @@ namespace FrogDMG
 		/// <param name="ge">The encounter to merge to the current one</param>
 		public void MergeEncounter(GenericEncounter ge)
 		{
-			GenericFighter gfDmgGiven;
+			GenericFighter gfDmgGiver;
 
 			// merge the encounters into a new one
 			foreach(DictionaryEntry de in ge.Ataquers)
@@ -187,8 +187,8 @@ namespace FrogDMG
 				// de represent the fight recorded from the point of view of 
 				// yow (the "first dude")
 				// yow can be the attacker or the attacked
-				gfDmgGiven = (GenericFighter) de.Value;
-				this.AddHitInfo(gfDmgGiven, ge.Name);
+				gfDmgGiver = (GenericFighter) de.Value;
+				this.AddHitInfo(gfDmgGiver, ge.Name);
 			}
 		}
 
@@ -293,7 +293,7 @@ namespace FrogDMG
 
 		#region Methods
 		public abstract void MergeGeneralInfo(GenericFighter gfDmgGiver);
-		public abstract void AddAtaquerAtaqued(String sDmgReceiver, GenericFighter gfDmgGiven);
+		public abstract void AddAtaquerAtaqued(String sDmgReceiver, GenericFighter gfDmgGiver);
 		public abstract GenericFighter CreateNewFighter(string sFighterName);
 		#endregion Methods
 	}
