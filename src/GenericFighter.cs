@@ -11,8 +11,8 @@ namespace FrogDMG
 	public abstract class GenericFighter
 	{
 		/// <summary>
-		/// Case-sensitive key in the owning encounter's attacker table, which uses
-		/// MyMobsNameComparer; spell lookups below use the default key comparison.
+		/// Key in the owning encounter's attacker table, whose MyMobsNameComparer ignores case;
+		/// spell lookups below use the default, case-sensitive key comparison.
 		/// </summary>
 		private string m_sName;
 		private DateTime m_dtFirstHitTime;
